@@ -67,6 +67,16 @@ namespace Pad2MIDI.Tests
 			auto.SetSett("name", "saved");
 			loaded.Load(autoPath);
 			Assert.Equal("saved", loaded.GetSett("name", "none"));
+
+			// A value cut inside an emoji cannot be written: the error is reported and the old files stay.
+			string cut = "\U0001F600".Substring(0, 1);
+			sett.SetSett("name", cut);
+			Assert.ThrowsAny<ArgumentException>(() => sett.Save(path));
+			Assert.ThrowsAny<ArgumentException>(() => auto.SetSett("name", cut));
+			loaded.Load(path);
+			Assert.Equal("value", loaded.GetSett("name", "none"));
+			loaded.Load(autoPath);
+			Assert.Equal("saved", loaded.GetSett("name", "none"));
 			File.Delete(path);
 			File.Delete(autoPath);
 		}

@@ -87,7 +87,7 @@ namespace Pixel.Modular.Engine.Utils
 				// auto-save.
 				if ( autoSave ) {
 					settDataSet.AcceptChanges();
-					settDataSet.WriteXml(fileName, XmlWriteMode.IgnoreSchema);
+					this.Save(fileName);
 				}
 
 			}
@@ -162,14 +162,20 @@ namespace Pixel.Modular.Engine.Utils
 		/// </summary>
 		/// <param name="filePath"></param>
 		public void Save(string filePath){
-			// The old file is deleted before writing. If WriteXml then fails, the exception is
-			// swallowed and the file is left missing.
+			// Written beside the old file first, so a failed write keeps the old file and is
+			// reported to the caller.
+			string tempPath = filePath + ".tmp";
+			try{
+				settDataSet.WriteXml(tempPath, XmlWriteMode.IgnoreSchema);
+			}
+			catch( Exception ){
+				if ( System.IO.File.Exists(tempPath) )
+					System.IO.File.Delete(tempPath);
+				throw;
+			}
 			if ( System.IO.File.Exists(filePath) )
 				System.IO.File.Delete(filePath);
-			try{
-				settDataSet.WriteXml(filePath, XmlWriteMode.IgnoreSchema);
-			}
-			catch( Exception ){}
+			System.IO.File.Move(tempPath, filePath);
 		}
 
 		/// <summary>
@@ -315,7 +321,7 @@ namespace Pixel.Modular.Engine.Utils
 			}
 			// Unlike SetSett, AcceptChanges is not called before this write.
 			if ( autoSave )
-				settDataSet.WriteXml(fileName, XmlWriteMode.IgnoreSchema);
+				this.Save(fileName);
 		}
 		public void SaveControl(Control cont, string[] propNames){
 			this.SaveObject(cont, cont.Name, propNames);
