@@ -151,10 +151,7 @@ namespace Pixel.Modular.Engine.Utils
 		/// Грузит настройки в строку
 		/// </summary>
 		public void Save(ref StringWriter writer){
-			try{
-				settDataSet.WriteXml(writer, XmlWriteMode.IgnoreSchema);
-			}
-			catch( Exception ){}
+			settDataSet.WriteXml(writer, XmlWriteMode.IgnoreSchema);
 		}
 
 		/// <summary>
