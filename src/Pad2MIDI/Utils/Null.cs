@@ -231,7 +231,7 @@ namespace Pad2MIDI.Utils
 		}
 		public static float SingleFromDBNull(object val){
 			if( IsDBNull(val) )
-				return (float) 0;
+				return 0;
 			else
 				return Convert.ToSingle(val);
 		}	

@@ -62,7 +62,7 @@ namespace Pixel.Modular.Engine.Utils
 			DataRow[] dr = settDataSet.SettingsSet.Select("Name = '" + EscapeFilterValue(setName) + "'");
 			Pad2MIDI.Data.SettDataSet.SettingsSetRow setsRows = null;
 			if ( dr.Length == 0){
-				dr = new DataRow[] { (DataRow) settDataSet.SettingsSet.AddSettingsSetRow(setName) };
+				dr = new DataRow[] { settDataSet.SettingsSet.AddSettingsSetRow(setName) };
 			}
 			if ( dr.Length == 1 ){
 				setsRows = (Pad2MIDI.Data.SettDataSet.SettingsSetRow) dr[0];
@@ -81,7 +81,7 @@ namespace Pixel.Modular.Engine.Utils
 					settRow.Value = val;
 					settRow.DataValue = valData;
 				} else {
-					settRow = settDataSet.Settings.AddSettingsRow(propName, val, setsRows, valData);
+					settDataSet.Settings.AddSettingsRow(propName, val, setsRows, valData);
 				}
 				// AcceptChanges runs before writing, so row states are committed on every
 				// auto-save.
@@ -284,34 +284,33 @@ namespace Pixel.Modular.Engine.Utils
 			foreach( string propName in propNames ) {
 				System.Reflection.PropertyInfo pi = objType.GetProperty(propName);
 				if ( pi != null ) {
-					Pad2MIDI.Data.SettDataSet.SettingsRow setSetting;
 					switch (pi.PropertyType.Name){
 							
 						case "Point":
-							setSetting = settDataSet.Settings.AddSettingsRow(pi.Name, Misc.GetStringFromValue(pi.GetValue(obj, new object[] {})), setsRows, new byte[] {});
+							settDataSet.Settings.AddSettingsRow(pi.Name, Misc.GetStringFromValue(pi.GetValue(obj, new object[] {})), setsRows, new byte[] {});
 							break;
 						case "Size":
-							setSetting = settDataSet.Settings.AddSettingsRow(pi.Name, Misc.GetStringFromValue(pi.GetValue(obj, new object[] {})), setsRows, new byte[] {});
+							settDataSet.Settings.AddSettingsRow(pi.Name, Misc.GetStringFromValue(pi.GetValue(obj, new object[] {})), setsRows, new byte[] {});
 							break;
 						case "FormWindowState":
-							setSetting = settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), setsRows, new byte[] {});
+							settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), setsRows, new byte[] {});
 							break;
 						case "Boolean":
-							setSetting = settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), setsRows, new byte[] {});
+							settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), setsRows, new byte[] {});
 							break;
 						case "String":
 							// A null String property throws NullReferenceException on ToString.
-							setSetting = settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), setsRows, new byte[] {});
+							settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), setsRows, new byte[] {});
 							break;
 						case "Int64":
 						case "Int32":
-							setSetting = settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), setsRows, new byte[] {});
+							settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), setsRows, new byte[] {});
 							break;
 						case "Single":
 							float fVal = (float) pi.GetValue(obj, new object[] {});
 							// Single values are stored as binary data under the "_od" marker
 							// rather than as text.
-							setSetting = settDataSet.Settings.AddSettingsRow(pi.Name, "_od", setsRows, Conv.SingleData(fVal));
+							settDataSet.Settings.AddSettingsRow(pi.Name, "_od", setsRows, Conv.SingleData(fVal));
 							break;
 					}
 				}
