@@ -93,11 +93,11 @@ namespace Pixel.Modular.Engine.Utils
 			}
 		}
 
-		public byte[] GetSettData(string settName){
-			return this.GetSettData("general", settName);
+		public byte[] GetSettData(string propName){
+			return this.GetSettData("general", propName);
 		}
-		public byte[] GetSettData(string settName, string propName){
-			DataRow[] dr = settDataSet.SettingsSet.Select("Name = '" + EscapeFilterValue(settName) + "'");
+		public byte[] GetSettData(string setName, string propName){
+			DataRow[] dr = settDataSet.SettingsSet.Select("Name = '" + EscapeFilterValue(setName) + "'");
 			Pad2MIDI.Data.SettDataSet.SettingsSetRow setsRows = null;
 			// Unknown sets or properties give an empty array, never null.
 			if ( dr.Length == 1 ){
@@ -121,9 +121,9 @@ namespace Pixel.Modular.Engine.Utils
 		public string GetSett(string propName, string defaultValue){
 			return this.GetSett("general", propName, defaultValue);
 		}
-		public string GetSett(string settName, string propName, string defaultValue){
+		public string GetSett(string setName, string propName, string defaultValue){
 			string returnValue = defaultValue;
-			DataRow[] dr = settDataSet.SettingsSet.Select("Name = '" + EscapeFilterValue(settName) + "'");
+			DataRow[] dr = settDataSet.SettingsSet.Select("Name = '" + EscapeFilterValue(setName) + "'");
 			Pad2MIDI.Data.SettDataSet.SettingsSetRow setsRows = null;
 			if ( dr.Length == 1 ){
 				setsRows = (Pad2MIDI.Data.SettDataSet.SettingsSetRow) dr[0];
@@ -324,12 +324,12 @@ namespace Pixel.Modular.Engine.Utils
 		}
 		public static string GetDataSetXmlString(DataSet dataSet)
 		{
-			StringBuilder writer = new StringBuilder();
-			TextWriter sw = new StringWriter(writer);
+			StringBuilder sb = new StringBuilder();
+			TextWriter sw = new StringWriter(sb);
 			dataSet.WriteXml(sw, XmlWriteMode.IgnoreSchema);
 			sw.Dispose();		
 			
-			return writer.ToString();
+			return sb.ToString();
 		}
 		
 
