@@ -60,17 +60,17 @@ namespace Pixel.Modular.Engine.Utils
 		/// </summary>
 		public void SetSett(string setName, string propName, string val, byte[] valData){
 			DataRow[] dr = settDataSet.SettingsSet.Select("Name = '" + EscapeFilterValue(setName) + "'");
-			Pad2MIDI.Data.SettDataSet.SettingsSetRow setsRows = null;
+			Pad2MIDI.Data.SettDataSet.SettingsSetRow settingsSetRow = null;
 			if ( dr.Length == 0){
 				dr = new DataRow[] { settDataSet.SettingsSet.AddSettingsSetRow(setName) };
 			}
 			if ( dr.Length == 1 ){
-				setsRows = (Pad2MIDI.Data.SettDataSet.SettingsSetRow) dr[0];
+				settingsSetRow = (Pad2MIDI.Data.SettDataSet.SettingsSetRow) dr[0];
 				// ищим по настройкам
 				bool foundSettg = false;
 				Pad2MIDI.Data.SettDataSet.SettingsRow settRow = null;
 				// Смотрим по строкам в сете и ищим заданный объект
-				foreach( Pad2MIDI.Data.SettDataSet.SettingsRow currSetting in setsRows.GetSettingsRows()) {
+				foreach( Pad2MIDI.Data.SettDataSet.SettingsRow currSetting in settingsSetRow.GetSettingsRows()) {
 					if ( currSetting.Name == propName ) {
 						foundSettg = true;
 						settRow = currSetting;
@@ -81,7 +81,7 @@ namespace Pixel.Modular.Engine.Utils
 					settRow.Value = val;
 					settRow.DataValue = valData;
 				} else {
-					settDataSet.Settings.AddSettingsRow(propName, val, setsRows, valData);
+					settDataSet.Settings.AddSettingsRow(propName, val, settingsSetRow, valData);
 				}
 				// AcceptChanges runs before writing, so row states are committed on every
 				// auto-save.
@@ -98,12 +98,12 @@ namespace Pixel.Modular.Engine.Utils
 		}
 		public byte[] GetSettData(string setName, string propName){
 			DataRow[] dr = settDataSet.SettingsSet.Select("Name = '" + EscapeFilterValue(setName) + "'");
-			Pad2MIDI.Data.SettDataSet.SettingsSetRow setsRows = null;
+			Pad2MIDI.Data.SettDataSet.SettingsSetRow settingsSetRow = null;
 			// Unknown sets or properties give an empty array, never null.
 			if ( dr.Length == 1 ){
-				setsRows = (Pad2MIDI.Data.SettDataSet.SettingsSetRow) dr[0];
+				settingsSetRow = (Pad2MIDI.Data.SettDataSet.SettingsSetRow) dr[0];
 				// ищим по настройкам
-				foreach( Pad2MIDI.Data.SettDataSet.SettingsRow currSetting in setsRows.GetSettingsRows()) {
+				foreach( Pad2MIDI.Data.SettDataSet.SettingsRow currSetting in settingsSetRow.GetSettingsRows()) {
 					if ( currSetting.Name == propName ) {
 						return currSetting.DataValue;
 					}
@@ -124,11 +124,11 @@ namespace Pixel.Modular.Engine.Utils
 		public string GetSett(string setName, string propName, string defaultValue){
 			string returnValue = defaultValue;
 			DataRow[] dr = settDataSet.SettingsSet.Select("Name = '" + EscapeFilterValue(setName) + "'");
-			Pad2MIDI.Data.SettDataSet.SettingsSetRow setsRows = null;
+			Pad2MIDI.Data.SettDataSet.SettingsSetRow settingsSetRow = null;
 			if ( dr.Length == 1 ){
-				setsRows = (Pad2MIDI.Data.SettDataSet.SettingsSetRow) dr[0];
+				settingsSetRow = (Pad2MIDI.Data.SettDataSet.SettingsSetRow) dr[0];
 				// ищим по настройкам
-				foreach( Pad2MIDI.Data.SettDataSet.SettingsRow currSetting in setsRows.GetSettingsRows()) {
+				foreach( Pad2MIDI.Data.SettDataSet.SettingsRow currSetting in settingsSetRow.GetSettingsRows()) {
 					if ( currSetting.Name == propName ) {
 						returnValue = currSetting.Value;
 						break;
@@ -219,12 +219,12 @@ namespace Pixel.Modular.Engine.Utils
 		/// </summary>
 		public void LoadObject(object obj, string objName){
 			DataRow[] dr = settDataSet.SettingsSet.Select("Name = '" + EscapeFilterValue(objName) + "'");
-			Pad2MIDI.Data.SettDataSet.SettingsSetRow setsRows = null;
+			Pad2MIDI.Data.SettDataSet.SettingsSetRow settingsSetRow = null;
 			if ( dr.Length == 1 ){
-				setsRows = (Pad2MIDI.Data.SettDataSet.SettingsSetRow) dr[0];
+				settingsSetRow = (Pad2MIDI.Data.SettDataSet.SettingsSetRow) dr[0];
 				Type type = obj.GetType();
 				// Смотрим по строкам в сете и ищим заданный объект
-				foreach( Pad2MIDI.Data.SettDataSet.SettingsRow currSetting in setsRows.GetSettingsRows()) {
+				foreach( Pad2MIDI.Data.SettDataSet.SettingsRow currSetting in settingsSetRow.GetSettingsRows()) {
 					System.Reflection.PropertyInfo pi = type.GetProperty(currSetting.Name);
 					if ( pi != null ) {
 						object value = null;
@@ -263,15 +263,15 @@ namespace Pixel.Modular.Engine.Utils
 		public void SaveObject(object obj, string objName, string[] propNames){
 			
 			DataRow[] dr = settDataSet.SettingsSet.Select("Name = '" + EscapeFilterValue(objName) + "'");
-			Pad2MIDI.Data.SettDataSet.SettingsSetRow setsRows = null;
+			Pad2MIDI.Data.SettDataSet.SettingsSetRow settingsSetRow = null;
 			if ( dr.Length == 1 ){
-				setsRows = (Pad2MIDI.Data.SettDataSet.SettingsSetRow) dr[0];
+				settingsSetRow = (Pad2MIDI.Data.SettDataSet.SettingsSetRow) dr[0];
 			} else {
-				setsRows = settDataSet.SettingsSet.AddSettingsSetRow(objName);
+				settingsSetRow = settDataSet.SettingsSet.AddSettingsSetRow(objName);
 			}
 			
 			//удаляем предыдущие настройки
-			foreach (Pad2MIDI.Data.SettDataSet.SettingsRow currSrow in setsRows.GetSettingsRows() ){
+			foreach (Pad2MIDI.Data.SettDataSet.SettingsRow currSrow in settingsSetRow.GetSettingsRows() ){
 				// Deleted rows must be committed before new rows are added, or the set would
 				// briefly hold both old and new rows of the same name.
 				currSrow.Delete();
@@ -287,30 +287,30 @@ namespace Pixel.Modular.Engine.Utils
 					switch (pi.PropertyType.Name){
 							
 						case "Point":
-							settDataSet.Settings.AddSettingsRow(pi.Name, Misc.GetStringFromValue(pi.GetValue(obj, new object[] {})), setsRows, new byte[] {});
+							settDataSet.Settings.AddSettingsRow(pi.Name, Misc.GetStringFromValue(pi.GetValue(obj, new object[] {})), settingsSetRow, new byte[] {});
 							break;
 						case "Size":
-							settDataSet.Settings.AddSettingsRow(pi.Name, Misc.GetStringFromValue(pi.GetValue(obj, new object[] {})), setsRows, new byte[] {});
+							settDataSet.Settings.AddSettingsRow(pi.Name, Misc.GetStringFromValue(pi.GetValue(obj, new object[] {})), settingsSetRow, new byte[] {});
 							break;
 						case "FormWindowState":
-							settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), setsRows, new byte[] {});
+							settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), settingsSetRow, new byte[] {});
 							break;
 						case "Boolean":
-							settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), setsRows, new byte[] {});
+							settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), settingsSetRow, new byte[] {});
 							break;
 						case "String":
 							// A null String property throws NullReferenceException on ToString.
-							settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), setsRows, new byte[] {});
+							settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), settingsSetRow, new byte[] {});
 							break;
 						case "Int64":
 						case "Int32":
-							settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), setsRows, new byte[] {});
+							settDataSet.Settings.AddSettingsRow(pi.Name, pi.GetValue(obj, new object[] {}).ToString(), settingsSetRow, new byte[] {});
 							break;
 						case "Single":
 							float fVal = (float) pi.GetValue(obj, new object[] {});
 							// Single values are stored as binary data under the "_od" marker
 							// rather than as text.
-							settDataSet.Settings.AddSettingsRow(pi.Name, "_od", setsRows, Conv.SingleData(fVal));
+							settDataSet.Settings.AddSettingsRow(pi.Name, "_od", settingsSetRow, Conv.SingleData(fVal));
 							break;
 					}
 				}
